@@ -195,13 +195,11 @@ namespace Lordadex.Unity {
 				for (int i = _data.Length-1, j=0; i > -1; i--) {
 					if (j < _displays.Length) {
 						int c = FindChar(Data[i]);
-						// Characters without a texture, including the '!' padding, leave the
-						// display unchanged.
-						if (c > -1) {
-							_displays[j].GetComponent<Renderer>().materials[1].mainTexture = (Texture)Segments[c];
-							string sh = (_decIndex.Contains(j) ? "AlphaSelfIllum" : "Transparent/Diffuse");
-							_displays[_displays.Length - 1 - j].GetComponent<Renderer>().materials[2].shader = Shader.Find(sh);
-						}
+						// Characters without a texture, including the '!' padding, blank the
+						// display's digit.
+						_displays[j].GetComponent<Renderer>().materials[1].mainTexture = (c > -1) ? (Texture)Segments[c] : null;
+						string sh = (_decIndex.Contains(j) ? "AlphaSelfIllum" : "Transparent/Diffuse");
+						_displays[_displays.Length - 1 - j].GetComponent<Renderer>().materials[2].shader = Shader.Find(sh);
 						j++;
 					} else {
 						//some segments possibly need to be hidden here
