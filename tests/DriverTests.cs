@@ -5,7 +5,7 @@ using Lordadex.Unity;
 using UnityEngine;
 using Xunit;
 
-// SevenSegmentDriver's texture table is static, and the stand-in's shaders are shared.
+// The stand-in's shaders are shared, and one test redirects the console.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class SevenSegmentDriverTests {
@@ -48,6 +48,8 @@ public class SevenSegmentDriverTests {
 		_clock.AlwaysUpdate = true;
 		_clock.UpdateRate = 0.5f;
 		_loop.Start(_clock);
+		// Set without a handler, this restarts the redraw loop: one loop stays, raising OnUpdate once.
+		_clock.Data = "0";
 		int calls = 0;
 		_clock.OnUpdate += (sender, e) => _clock.Data = (++calls).ToString();
 		_loop.Run(0.5);
@@ -72,6 +74,7 @@ public class SevenSegmentDriverTests {
 	[InlineData("12.34", "1.5", "  1.5")]
 	[InlineData("1234.", "12.3", " 12.3")]
 	[InlineData("1", "123456", "1234")]
+	[InlineData("1", "123.456.7", "123.4")]
 	public void ANewTextReplacesTheLastOneClippedToTheDisplays(string before, string after, string shown) {
 		_loop.Start(_clock);
 		_clock.Data = before;

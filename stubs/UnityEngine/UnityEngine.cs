@@ -113,13 +113,22 @@ namespace UnityEngine {
 		internal double time;
 		/// <summary>Each running coroutine and the play time it is due to resume.</summary>
 		private readonly Dictionary<IEnumerator, double> _due = new Dictionary<IEnumerator, double>();
+		/// <summary>The coroutines started by method name, the only ones StopCoroutine(string) stops.</summary>
+		private readonly HashSet<IEnumerator> _byName = new HashSet<IEnumerator>();
 
 		public void StartCoroutine(IEnumerator routine) { Resume(routine); }
 
-		/// <summary>Stops the running coroutines made by the iterator method of that name.</summary>
+		/// <summary>Starts the iterator method of that name, as the engine does, by reflection.</summary>
+		public void StartCoroutine(string methodName) {
+			IEnumerator routine = (IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null);
+			_byName.Add(routine);
+			Resume(routine);
+		}
+
+		/// <summary>Stops the running coroutines started by that method name; those started from an IEnumerator go on.</summary>
 		public void StopCoroutine(string methodName) {
 			foreach (IEnumerator r in new List<IEnumerator>(_due.Keys)) {
-				if (r.GetType().Name.StartsWith("<" + methodName + ">")) _due.Remove(r);
+				if (_byName.Contains(r) && r.GetType().Name.StartsWith("<" + methodName + ">")) _due.Remove(r);
 			}
 		}
 

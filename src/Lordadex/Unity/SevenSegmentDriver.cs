@@ -40,13 +40,12 @@ namespace Lordadex.Unity {
 		private System.Collections.Generic.List<int> _decIndex;
 		private Color32 _dotColor = new Color32(0,0,0,0);
 		/// <summary>
-		/// Shared by all instances and built once from the first caller's Segments, keyed on each
-		/// texture name's first character.
+		/// Built once from this driver's Segments, keyed on each texture name's first character.
 		/// </summary>
-		private static System.Collections.Generic.Dictionary<char, int> _texdict;
+		private System.Collections.Generic.Dictionary<char, int> _texdict;
 		private int _testCounter = 0;
 
-		private static bool _isInit = false;
+		private bool _isInit = false;
 
 		//
 		//END private components
@@ -97,9 +96,11 @@ namespace Lordadex.Unity {
 				// Dots take no digit, so the allowed length is digits plus dots; with 4 digits and
 				// 2 dots, 6.
 				int i = _displays.Length + DecCount;
+				// A dot cut off by the clip frees no digit, so clip until the kept digits fit.
+				while (i < _data.Length && _data.Substring(0, i).Replace(".", "").Length > _displays.Length) i--;
 				//clip the string if it is too long
 				if (i < _data.Length) {
-					_data = _data.Substring(0, i); //CAREFUL, this can break
+					_data = _data.Substring(0, i);
 				}
 				
 				// '!' stands for a blank and must not match a segment texture.
@@ -128,7 +129,7 @@ namespace Lordadex.Unity {
 				if (OnUpdate == null) {
 					//only do this if no update delegate function exists
 					if (AlwaysUpdate) StopCoroutine("RenderDisplay");
-					StartCoroutine(RenderDisplay());
+					StartCoroutine("RenderDisplay");
 				}
 				
 			}
