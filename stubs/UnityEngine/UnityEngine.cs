@@ -113,7 +113,7 @@ namespace UnityEngine {
 		internal double time;
 		/// <summary>Each running coroutine and the play time it is due to resume.</summary>
 		private readonly Dictionary<IEnumerator, double> _due = new Dictionary<IEnumerator, double>();
-		/// <summary>The coroutines started by method name, the only ones StopCoroutine(string) stops.</summary>
+		/// <summary>The running coroutines started by method name, the only ones StopCoroutine(string) stops.</summary>
 		private readonly HashSet<IEnumerator> _byName = new HashSet<IEnumerator>();
 
 		public void StartCoroutine(IEnumerator routine) { Resume(routine); }
@@ -127,8 +127,8 @@ namespace UnityEngine {
 
 		/// <summary>Stops the running coroutines started by that method name; those started from an IEnumerator go on.</summary>
 		public void StopCoroutine(string methodName) {
-			foreach (IEnumerator r in new List<IEnumerator>(_due.Keys)) {
-				if (_byName.Contains(r) && r.GetType().Name.StartsWith("<" + methodName + ">")) _due.Remove(r);
+			foreach (IEnumerator r in new List<IEnumerator>(_byName)) {
+				if (r.GetType().Name.StartsWith("<" + methodName + ">")) { _due.Remove(r); _byName.Remove(r); }
 			}
 		}
 
@@ -138,7 +138,7 @@ namespace UnityEngine {
 				// Any other yielded value waits for the next frame.
 				WaitForSeconds wait = routine.Current as WaitForSeconds;
 				_due[routine] = time + (wait == null ? 0 : wait.seconds);
-			}
+			} else _byName.Remove(routine);
 		}
 
 		internal void Tick(double now) {
