@@ -198,7 +198,7 @@ namespace Lordadex.Unity {
 						int c = FindChar(Data[i]);
 						// Characters without a texture, including the '!' padding, blank the
 						// display's digit.
-						_displays[j].GetComponent<Renderer>().materials[1].mainTexture = (c > -1) ? (Texture)Segments[c] : null;
+						_displays[j].GetComponent<Renderer>().materials[1].mainTexture = (c > -1) ? Segments[c] : null;
 						string sh = (_decIndex.Contains(j) ? "AlphaSelfIllum" : "Transparent/Diffuse");
 						_displays[_displays.Length - 1 - j].GetComponent<Renderer>().materials[2].shader = Shader.Find(sh);
 						j++;
